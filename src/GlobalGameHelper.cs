@@ -67,7 +67,7 @@ public class GlobalGameHelper : MonoBehaviour
         return "Match Dice";
     }
 
-    public static string MarketUrl(int mType)
+    public static string MarketUrl(int mType = 0)
     {
 		if (Application.platform == RuntimePlatform.Android)
             return "https://play.google.com/store/apps/details?id=com.selrelia.fp4"; 
@@ -179,7 +179,7 @@ public class GlobalGameHelper : MonoBehaviour
     /// Pushes local progress to the cloud; 0 = unlocked sticks, 1 = highest world, 2 = per-world
     /// levels, 3 = unlocked worlds, 4 = levels for worlds 120 to 125. Other values do nothing.
     /// </summary>
-    public static void GameDataBackUp(int mType)
+    public static void GameDataBackUp(int mType = 0)
     {
         //解锁材料
         if (mType == 0)

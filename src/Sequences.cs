@@ -1,0 +1,6 @@
+public class Sequences
+{
+    public void DOKill()
+    {
+    }
+}
