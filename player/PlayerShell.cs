@@ -63,6 +63,7 @@ public static class PlayerShell
                 if (!scenes.ContainsKey(mArg)) return "no scene named " + mArg + " (scenes: " + string.Join(", ", scenes.Keys) + ")";
                 SceneManager.LoadScene(mArg);
                 Host.Step();
+                Host.Step();
                 return string.Empty;
             case "wait":
                 float mSeconds;
@@ -93,16 +94,24 @@ public static class PlayerShell
         return Host.AllObjects().Where(Shown).Select(o => o.GetComponent<T>()).Where(c => c != null).ToList();
     }
 
-    static string ButtonText(Button mButton)
+    /// <summary>
+    /// The shown texts inside each shown button (its label, a price...).
+    /// </summary>
+    static Dictionary<Button, List<string>> ButtonLabels()
     {
-        Transform mText = mButton.transform.Find("Text");
-        return mText != null ? mText.GetComponent<Text>().text : string.Empty;
+        var mLabels = ShownOf<Button>().ToDictionary(b => b, b => new List<string>());
+        foreach (Text mText in ShownOf<Text>())
+        {
+            Button mButton = mText.GetComponentInParent<Button>();
+            if (mButton != null && mLabels.ContainsKey(mButton) && mText.text.Trim() != string.Empty) mLabels[mButton].Add(mText.text.Trim());
+        }
+        return mLabels;
     }
 
     static string Tap(string mName)
     {
-        List<Button> mButtons = ShownOf<Button>();
-        Button mButton = mButtons.FirstOrDefault(b => b.gameObject.name == mName) ?? mButtons.FirstOrDefault(b => ButtonText(b) == mName);
+        var mLabels = ButtonLabels();
+        Button mButton = mLabels.Keys.FirstOrDefault(b => b.gameObject.name == mName) ?? mLabels.Keys.FirstOrDefault(b => mLabels[b].Contains(mName));
         if (mButton == null) return "no button named " + mName + " is shown";
         if (!mButton.enabled) return mName + " is not enabled";
         mButton.onClick.Invoke();
@@ -154,10 +163,9 @@ public static class PlayerShell
             mOut.AppendLine("  " + mText.gameObject.name + ": " + mText.text.Replace("\n", " / "));
         }
         List<string> mButtons = new List<string>();
-        foreach (Button mButton in ShownOf<Button>())
+        foreach (var mLabel in ButtonLabels())
         {
-            string mText = ButtonText(mButton).Trim();
-            mButtons.Add("[" + mButton.gameObject.name + (mText != string.Empty ? " \"" + mText + "\"" : "") + (mButton.enabled ? "" : " off") + "]");
+            mButtons.Add("[" + mLabel.Key.gameObject.name + string.Concat(mLabel.Value.Select(l => " \"" + l.Replace("\n", " / ") + "\"")) + (mLabel.Key.enabled ? "" : " off") + "]");
         }
         mOut.AppendLine("buttons: " + string.Join(" ", mButtons));
         ShowBoard(mOut);

@@ -71,6 +71,8 @@ public static class Program
             if (mLines.IsCompleted && mNow >= mWaitUntil) break;
             Thread.Sleep(1);
         }
+        // The engine writes PlayerPrefs when the application quits.
+        PlayerPrefs.Save();
         return 0;
     }
 }

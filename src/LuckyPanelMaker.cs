@@ -111,7 +111,7 @@ public class LuckyPanelMaker : MonoBehaviour {
             else
             {
                 // Screen pixels to UI units (the UI is 1024 wide).
-                DrawPanleMove((mMouseY - mouseLastY) * GlobalGameHelper._uiScale);
+                DrawPanleMove((mMouseY - mouseLastY) * GlobalGameHelper._uiWidth / Camera.main.pixelWidth);
             }
             mouseLastY = mMouseY;
             mouseMoveSpeedNow = Mathf.Abs(scrollPanel.transform.localPosition.y - mY);

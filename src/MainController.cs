@@ -85,7 +85,7 @@ public class MainController : MonoBehaviour
             coinTimerNext -= Time.deltaTime;
             if (coinTimerNext <= 0)
             {
-                coinTimerNext = 0.1f;
+                coinTimerNext = 0.05f;
                 coinTimer = Mathf.Max(coinTimer - 1, 0);
                 AddCoin(1);
             }
@@ -130,7 +130,6 @@ public class MainController : MonoBehaviour
         if (mId == 1)
         {
             SetShown(gamePages, 4, true);
-            coinTimerNext = 0.5f;
         }
         else if (mId == 2)
         {

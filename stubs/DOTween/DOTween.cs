@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 namespace DG.Tweening
 {
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad, OutBounce }
+    public enum Ease { Unset, Linear, OutQuad, OutBounce }
 
     public abstract class Tween
     {
@@ -64,8 +64,6 @@ namespace DG.Tweening
             switch (e)
             {
                 case Ease.Linear: return t;
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - 2 * (1 - t) * (1 - t);
                 case Ease.OutBounce:
                     if (t < 1 / 2.75f) return 7.5625f * t * t;
                     if (t < 2 / 2.75f) { t -= 1.5f / 2.75f; return 7.5625f * t * t + 0.75f; }
@@ -113,7 +111,7 @@ namespace DG.Tweening
     {
         readonly List<(float start, Tween tween)> items = new List<(float, Tween)>();
 
-        internal Sequence() { ease = Ease.Linear; DOTween.Add(this); }
+        internal Sequence() { DOTween.Add(this); }
 
         public Sequence Append(Tween t)
         {

@@ -408,7 +408,6 @@ namespace UnityEngine.SceneManagement
         readonly SceneData data;
         internal Scene(SceneData data) { this.data = data; }
         public string name => data?.name;
-        public bool IsValid() => data != null;
         public GameObject[] GetRootGameObjects() => Host.Roots(data).ToArray();
     }
 

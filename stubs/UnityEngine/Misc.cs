@@ -62,8 +62,6 @@ namespace UnityEngine
     {
         static readonly bool on = Environment.GetEnvironmentVariable("GAME_DEBUG") != null;
         public static void Log(object message) { if (on) Console.Error.WriteLine(message); }
-        public static void LogWarning(object message) { if (on) Console.Error.WriteLine("[warning] " + message); }
-        public static void LogError(object message) { if (on) Console.Error.WriteLine("[error] " + message); }
     }
 
     // Kept in <persistentDataPath>/PlayerPrefs.txt, one "type<TAB>key<TAB>value" line each (i int, f float, s string).
@@ -161,10 +159,7 @@ namespace UnityEngine
         }
     }
 
-    public class Material : Object
-    {
-        public Color color = Color.white;
-    }
+    public class Material : Object { }
 
     public class Renderer : Component
     {
@@ -210,7 +205,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public float volume = 1;
         public bool isPlaying { get; private set; }
         public AudioClip lastOneShot { get; private set; }
         bool paused;

@@ -107,12 +107,6 @@ namespace UnityEngine
             foreach (Component c in components) if (c is T t) return t;
             return default;
         }
-        public T[] GetComponents<T>()
-        {
-            var list = new List<T>();
-            foreach (Component c in components) if (c is T t) list.Add(t);
-            return list.ToArray();
-        }
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             if (!includeInactive && !activeInHierarchy) return default;
@@ -144,7 +138,6 @@ namespace UnityEngine
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T GetComponentInParent<T>(bool includeInactive = false) => gameObject.GetComponentInParent<T>(includeInactive);
     }
@@ -172,7 +165,6 @@ namespace UnityEngine
             Host.Advance(co);
             return co;
         }
-        public void StopCoroutine(Coroutine co) { if (co != null && co.owner == this) co.done = true; }
         public void StopAllCoroutines() { foreach (Coroutine co in Host.coroutines) if (ReferenceEquals(co.owner, this)) co.done = true; }
     }
 
@@ -200,7 +192,7 @@ namespace UnityEngine
             set => localRotation = ReferenceEquals(parentT, null) ? value : Quaternion.Inverse(parentT.rotation) * value;
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 lossyScale => ReferenceEquals(parentT, null) ? ls : Vector3.Scale(parentT.lossyScale, ls);
+        internal Vector3 lossyScale => ReferenceEquals(parentT, null) ? ls : Vector3.Scale(parentT.lossyScale, ls);
 
         public void Rotate(Vector3 eulers) => localRotation = lr * Quaternion.Euler(eulers);
         public Vector3 TransformVector(Vector3 v)
@@ -208,12 +200,12 @@ namespace UnityEngine
             Vector3 r = lr * Vector3.Scale(ls, v);
             return ReferenceEquals(parentT, null) ? r : parentT.TransformVector(r);
         }
-        public Vector3 TransformPoint(Vector3 p)
+        internal Vector3 TransformPoint(Vector3 p)
         {
             Vector3 r = lp + lr * Vector3.Scale(ls, p);
             return ReferenceEquals(parentT, null) ? r : parentT.TransformPoint(r);
         }
-        public Vector3 InverseTransformPoint(Vector3 p)
+        internal Vector3 InverseTransformPoint(Vector3 p)
         {
             if (!ReferenceEquals(parentT, null)) p = parentT.InverseTransformPoint(p);
             Vector3 r = Quaternion.Inverse(lr) * (p - lp);
@@ -222,7 +214,6 @@ namespace UnityEngine
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
         public Transform parent { get => parentT; set => SetParent(value, true); }
-        public Transform root { get { Transform t = this; while (!ReferenceEquals(t.parentT, null)) t = t.parentT; return t; } }
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public void SetParent(Transform p) => SetParent(p, true);

@@ -12,8 +12,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke()
         {
             foreach (UnityAction a in listeners.ToArray())
@@ -45,9 +43,8 @@ namespace UnityEngine.UI
 
     public class Selectable : MonoBehaviour
     {
-        Graphic target;
-        public Graphic targetGraphic { get => target != null ? target : target = GetComponent<Graphic>(); set => target = value; }
-        public Image image { get => targetGraphic as Image; set => target = value; }
+        Image target;
+        public Image image { get => target != null ? target : target = GetComponent<Image>(); set => target = value; }
     }
 
     public class Button : Selectable
