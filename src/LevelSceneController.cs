@@ -159,7 +159,7 @@ public class LevelSceneController : MonoBehaviour {
             // As with worlds, one item past levelMax is drawn so the next locked level appears.
             panelMaker[1].itemTotal = levelDatas[1] + 1;
             if(panelMaker[1].itemTotal > GlobalGameHelper.maxLevel) panelMaker[1].itemTotal = GlobalGameHelper.maxLevel;
-            panelMaker[1].itemNowId = levelDatas[0];
+            panelMaker[1].itemNowId = levelDatas[0] - 1;
 
             panelMaker[1].updateStatus = true;
             panelMaker[1].MakeMe();
