@@ -71,14 +71,14 @@ public static class GlobalHelper
     }
 
     /// <summary>
-    /// {level, levelMax, levelMaxPlayTimes} of the world, zeros when nothing is stored.
+    /// {level, levelMax, levelMaxPlayTimes} of the world, level 1 of 1 unplayed when nothing is stored (so an unplayed world adds nothing to TotalLevel).
     /// </summary>
     public static int[] LevelDataRead(int mWorld)
     {
         LevelDataLoad();
         int[] tData;
         if (levelData.TryGetValue(mWorld, out tData)) return (int[])tData.Clone();
-        return new int[] { 0, 0, 0 };
+        return new int[] { 1, 1, 0 };
     }
 
     /// <summary>

@@ -147,7 +147,7 @@ public class StoreTests : GameTest
 
         Assert.Equal(8, PlayerPrefs.GetInt("TotalLevel"));
         // Type 4: worlds 120-125, the higher of device and cloud for each.
-        Assert.Equal("5,4,0,0,0,0,", Cloud.GetString("WorldUnlockedLevel"));
+        Assert.Equal("5,4,1,1,1,1,", Cloud.GetString("WorldUnlockedLevel"));
         Assert.Equal(5, GlobalHelper.LevelDataRead(120)[1]);
         Do("tap Menu");
         string mBoard = Printed(() => Do("tap Leaderboard"));
