@@ -113,6 +113,7 @@ namespace UnityEngine.Purchasing
             var p = mProducts.WithID(productId);
             bool paid = payNext && p != null;
             payNext = false;
+            Console.WriteLine("[store] purchase of product " + productId + (paid ? ": paid" : ": not paid"));
             if (paid) listener.ProcessPurchase(new PurchaseEventArgs(p));
             else listener.OnPurchaseFailed(p ?? new Product { definition = new ProductDefinition { id = productId }, metadata = new ProductMetadata() },
                 p == null ? PurchaseFailureReason.ProductUnavailable : PurchaseFailureReason.PaymentDeclined);
@@ -120,6 +121,10 @@ namespace UnityEngine.Purchasing
 
         public T GetExtension<T>() where T : IStoreExtension => this is T t ? t : default;
 
-        public void RestoreTransactions(Action<bool> callback) { callback(true); }
+        public void RestoreTransactions(Action<bool> callback)
+        {
+            Console.WriteLine("[store] restore: nothing to restore");
+            callback(true);
+        }
     }
 }
