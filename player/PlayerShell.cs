@@ -169,6 +169,7 @@ public static class PlayerShell
         }
         mOut.AppendLine("buttons: " + string.Join(" ", mButtons));
         ShowBoard(mOut);
+        if (PlatformServices.Ads.bannerShown) mOut.AppendLine("banner ad: shown");
         foreach (AudioSource mSource in Host.AllObjects().Select(o => o.GetComponent<AudioSource>()).Where(s => s != null))
         {
             if (mSource.isPlaying && mSource.clip != null) mOut.AppendLine("music: " + mSource.clip.name);

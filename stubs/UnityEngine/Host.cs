@@ -30,7 +30,7 @@ namespace UnityEngine
         internal static int frame;
         internal static double time;
         internal static float deltaTime;
-        internal static bool mouseDown, mousePrev, mouseDownEdge, mouseUpEdge;
+        internal static bool mouseDown;
         internal static Vector3 mousePos;
         internal static string pendingLoad;
         internal static readonly HashSet<(GameObject, GameObject)> ignored = new HashSet<(GameObject, GameObject)>();
@@ -68,8 +68,6 @@ namespace UnityEngine
             frame++;
             deltaTime = dt;
             time += dt;
-            mouseDownEdge = mouseDown && !mousePrev;
-            mouseUpEdge = !mouseDown && mousePrev;
             try
             {
                 RunStarts();
@@ -93,7 +91,6 @@ namespace UnityEngine
             }
             finally
             {
-                mousePrev = mouseDown;
                 inStep = false;
                 endOfFrame = false;
             }
@@ -131,15 +128,6 @@ namespace UnityEngine
             return list;
         }
 
-        internal static List<GameObject> Roots(SceneData s)
-        {
-            var list = new List<GameObject>();
-            if (s == null) return list;
-            foreach (GameObject g in all)
-                if (!g.destroyed && ReferenceEquals(g.transform.parentT, null) && g.sceneData == s) list.Add(g);
-            return list;
-        }
-
         static void AddTree(GameObject g, List<GameObject> list)
         {
             list.Add(g);
@@ -155,7 +143,7 @@ namespace UnityEngine
             activeScene = new SceneData("Untitled");
             building = inStep = endOfFrame = false;
             frame = 0; time = 0; deltaTime = 0;
-            mouseDown = mousePrev = mouseDownEdge = mouseUpEdge = false;
+            mouseDown = false;
             mousePos = Vector3.zero;
             pendingLoad = null;
             PlayerPrefs.Drop();
@@ -408,7 +396,6 @@ namespace UnityEngine.SceneManagement
         readonly SceneData data;
         internal Scene(SceneData data) { this.data = data; }
         public string name => data?.name;
-        public GameObject[] GetRootGameObjects() => Host.Roots(data).ToArray();
     }
 
     public static class SceneManager

@@ -24,8 +24,6 @@ namespace UnityEngine
     {
         public static Vector3 mousePosition => Host.mousePos;
         public static bool GetMouseButton(int button) => button == 0 && Host.mouseDown;
-        public static bool GetMouseButtonDown(int button) => button == 0 && Host.mouseDownEdge;
-        public static bool GetMouseButtonUp(int button) => button == 0 && Host.mouseUpEdge;
         public static int touchCount => 0;
         public static Touch GetTouch(int index) => default;
     }
@@ -64,7 +62,7 @@ namespace UnityEngine
         public static void Log(object message) { if (on) Console.Error.WriteLine(message); }
     }
 
-    // Kept in <persistentDataPath>/PlayerPrefs.txt, one "type<TAB>key<TAB>value" line each (i int, f float, s string).
+    // Kept in <persistentDataPath>/PlayerPrefs.txt, one "type<TAB>key<TAB>value" line each (i int, s string).
     public static class PlayerPrefs
     {
         static Dictionary<string, object> prefs;
@@ -87,7 +85,6 @@ namespace UnityEngine
                     if (p.Length != 3) continue;
                     string key = Unescape(p[1]), val = Unescape(p[2]);
                     if (p[0] == "i" && int.TryParse(val, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i)) prefs[key] = i;
-                    else if (p[0] == "f" && float.TryParse(val, NumberStyles.Float, CultureInfo.InvariantCulture, out float f)) prefs[key] = f;
                     else if (p[0] == "s") prefs[key] = val;
                 }
                 return prefs;
@@ -108,20 +105,16 @@ namespace UnityEngine
         }
 
         public static int GetInt(string key, int defaultValue = 0) => Prefs.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => Prefs.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Prefs.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static void SetInt(string key, int value) => Prefs[key] = value;
-        public static void SetFloat(string key, float value) => Prefs[key] = value;
         public static void SetString(string key, string value) => Prefs[key] = value ?? string.Empty;
-        public static bool HasKey(string key) => Prefs.ContainsKey(key);
-        public static void DeleteKey(string key) => Prefs.Remove(key);
         public static void Save()
         {
             var sb = new StringBuilder();
             foreach (var kv in Prefs)
             {
-                string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-                string val = kv.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
+                string type = kv.Value is int ? "i" : "s";
+                string val = Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
                 sb.Append(type).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(Escape(val)).Append('\n');
             }
             Directory.CreateDirectory(Host.dataPath);
@@ -184,7 +177,6 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public Collider collider => gameObject.GetComponent<Collider>();
     }
 
     public static class Physics
