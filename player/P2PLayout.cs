@@ -34,7 +34,8 @@ public static class P2PLayout
         mPlayer.roomIdText = Ui.Label("RoomIdText", page10, "Room");
         mPlayer.roomPlayersText = Ui.Label("RoomPlayers", page10);
         mPlayer.privateRoomButtons = new[] { Btn(page10, "ShareRoom", "Share Room Id", 104).gameObject, Btn(page10, "StartMatch", "Start", 105).gameObject };
-        Btn(page10, "Leave", "Leave", 99);
+        // Leave opens page 8 (pageId 8: stop the search); LuckyP2PNet leaves the room there, for host and guest alike.
+        Btn(page10, "Leave", "Leave", 0, 8);
         mPlayer.opponentNamesText = Ui.Label("Opponents", overlay11);
     }
 }

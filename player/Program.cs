@@ -66,6 +66,9 @@ public static class Program
                 }
                 string mOut = PlayerShell.Exec(mTrimmed);
                 if (mOut != string.Empty) Console.WriteLine(mOut.TrimEnd());
+                // As on a device, input arrives between frames: two frames run before the next command,
+                // so what this one made (a scene loads at a frame's end) has started.
+                mWaitUntil = mNextFrame + 1.0 / 60.0;
                 continue;
             }
             if (mLines.IsCompleted && mNow >= mWaitUntil) break;

@@ -3,8 +3,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// StoreScene: coin text, the four product buttons (btnJumpPage 100..103, each with a "Price"
-/// text), restore (1), cloud restore (2), cloud backup (3) and the way back. The store helper
-/// itself lives in MainScene and persists, so a store opened first finds no store.
+/// text), restore (1), cloud restore (2), cloud backup (3) and the way back, with the store
+/// listener as in MainScene (one copy persists, so a store reached from MainScene keeps its own).
 /// </summary>
 public static class StoreSceneLayout
 {
@@ -18,6 +18,7 @@ public static class StoreSceneLayout
     public static void Build()
     {
         Ui.Common();
+        new GameObject("GlobalStoreHelper").AddComponent<GlobalStoreHelper>();
         StoreSceneCtroller mCtrl = new GameObject("StoreSceneCtroller").AddComponent<StoreSceneCtroller>();
         mCtrl.coinText = Ui.Label("CoinText", Ui.canvas, "0000");
         string[] mNames = { "NoAds", "Coins100", "Coins1000", "Hints" };

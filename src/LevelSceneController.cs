@@ -125,7 +125,7 @@ public class LevelSceneController : MonoBehaviour {
                 if (world > 119) world = 0;
                 // One extra item past worldMax shows the next purchasable world, capped at
                 // GlobalGameHelper.maxWorld.
-                panelMaker[0].itemTotal = worldMax + 1;
+                panelMaker[0].itemTotal = worldMax + 2;
                 if (panelMaker[0].itemTotal > GlobalGameHelper.maxWorld) panelMaker[0].itemTotal = GlobalGameHelper.maxWorld;
                 panelMaker[0].itemNowId = world;
             }

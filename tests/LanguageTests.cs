@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 7: the language buttons on MainScene's menu.
+/// Language: the language buttons on MainScene's menu.
 /// </summary>
 public class LanguageTests : GameTest
 {

@@ -49,10 +49,11 @@ public class LevelSceneTests : GameTest
     [Fact]
     public void UnlockNeedsCoinsOffersVideoThenPaysAndKeepsView()
     {
-        Open(9, 9, 190);
+        Open(7, 7, 190);   // worlds 00-07 fill the first page: the one for sale is on the next
+        Do("drag 600", 1);
         Do("tap 200");
         Assert.Contains("MsgText: Not enough coins", Do("show"));
-        Assert.Equal(9, PlayerPrefs.GetInt("WorldMax"));
+        Assert.Equal(7, PlayerPrefs.GetInt("WorldMax"));
         Assert.True(B("Watch a video for coins").enabled);
         Do("tap VideoBtn");
         Assert.False(B("Watch a video for coins").enabled);
@@ -60,14 +61,14 @@ public class LevelSceneTests : GameTest
         Do("tap Close");
         Do("tap 200");
         Assert.Equal(5, GlobalHelper.GetCoins());
-        Assert.Equal(10, PlayerPrefs.GetInt("WorldMax"));
-        Assert.Equal(10, PlayerPrefs.GetInt("World"));
+        Assert.Equal(8, PlayerPrefs.GetInt("WorldMax"));
+        Assert.Equal(8, PlayerPrefs.GetInt("World"));
         Assert.Equal(1536, ScrollY());
         string mShow = Do("show");
         Assert.Contains("CoinText: 0005", mShow);
-        Assert.Contains("[WorldBtn (Clone) \"10\"]", mShow);
-        Assert.Contains("[WorldBtn (Clone) \"11\" \"200\"]", mShow);
-        Assert.Equal("10", File.ReadAllText(Path.Combine(cloudPath, "WorldMax.txt")));
+        Assert.Contains("[WorldBtn (Clone) \"08\"]", mShow);
+        Assert.Contains("[WorldBtn (Clone) \"09\" \"200\"]", mShow);
+        Assert.Equal("8", File.ReadAllText(Path.Combine(cloudPath, "WorldMax.txt")));
         Assert.Empty(Host.errors);
     }
 

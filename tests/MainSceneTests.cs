@@ -7,7 +7,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 3's jobs, each played through the MainScene the player builds, then a few rules they rest on.
+// Playing a level, resuming it, hints and help, continuing after a loss and sound, each played through
+// the MainScene the player builds, then a few rules they rest on.
 public class MainSceneTests : GameTest
 {
     static readonly string[] ways = { "up", "right", "down", "left" };

@@ -12,7 +12,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// 1v1 online play (issue 8): the test player runs in this process, the other side is a raw
+/// 1v1 online play: the test player runs in this process, the other side is a raw
 /// TcpClient speaking the game server's line protocol.
 /// </summary>
 public class OnlineTests : GameTest
@@ -156,6 +156,9 @@ public class OnlineTests : GameTest
             Assert.Equal(mRoom, Net.gameRoomId);
             Assert.Single(Net.clientInfos);
         }
+        Tap("Leave");   // the host leaves with the guest in the room
+        Assert.Equal(8, Page);
+        Assert.Equal($"ROOM {mRoom} {rawId}", Expect("ROOM"));
         Assert.Empty(Host.errors);
     }
 

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue 6: store, cloud save, leaderboard, ads, share and links, through the scenes the player builds.
+/// The store, cloud save, leaderboard, ads, share and links, through the scenes the player builds.
 /// </summary>
 public class StoreTests : GameTest
 {
@@ -52,12 +52,7 @@ public class StoreTests : GameTest
     [Fact]
     public void StoreShowsPricesAndAnswersUnpaid()
     {
-        // Opened before MainScene started the store: no prices, and a tap can't connect.
-        Do("scene StoreScene");
-        Assert.Contains("[NoAds \"No Ads\" \"Buy\"]", Do("show"));
-        Assert.Contains("Can't connect to store", Printed(() => Do("tap NoAds")));
-
-        Do("scene MainScene");
+        // Opened first, StoreScene starts the store itself.
         Do("scene StoreScene");
         string mShow = Do("show");
         Assert.Contains("[NoAds \"No Ads\" \"$1.99\"]", mShow);
