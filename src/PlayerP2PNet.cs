@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
+using System.IO;
 
 /// <summary>
 /// The match side of 1v1 play: starts both players on the board the server's seed gives, ends the
@@ -59,6 +60,13 @@ public class PlayerP2PNet : MonoBehaviour
         if (gameStatus >= 1 && gameStatus <= 5) return;
         var tPlayer = PlayerController.instance;
         tPlayer.gameMode = 1;
+        // A match saves as world -1, never into the single-player game, and never resumes a match
+        // that a closed server left there; GameOver points the save back at the single-player world.
+        int tWorld = PlayerPrefs.GetInt("World", 0);
+        PlayerPrefs.SetInt("World", -1);
+        tPlayer.GameGetLevelData();
+        PlayerPrefs.SetInt("World", tWorld);
+        File.Delete(Application.persistentDataPath + "/LevelWorld_-1.txt");
         tPlayer.levelSeeds = mSeed;
         PlayerController.world = -1;
         PlayerController.level = matchLevel;

@@ -89,11 +89,22 @@ public class OnlineTests : GameTest
 
     void Until(Func<bool> mCond, string mWhat) => Assert.True(StepUntil(mCond), mWhat);
 
+    static List<int> HintSteps() => new List<int>((List<int>)typeof(PlayerController).GetField("rollHintStep", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Player));
+
     void BoardReady() => Until(() => PlayerP2PNet.gameStatus == 1 && Player.rollingStatus == 0, "the match board never got ready");
 
     [Fact]
     public void PublicMatchSameSeedFirstToMatchWinsThenPlayFindsANewMatch()
     {
+        // A saved single-player game on world 0 level 1, the level a match plays: the match neither resumes nor touches it.
+        foreach (string mKey in new[] { "World", "PlayTimes", "PromoEndlessPackage" }) PlayerPrefs.SetInt(mKey, mKey == "World" ? 0 : 1);
+        Start("MainScene");
+        Do("tap Play");
+        Until(() => Player.rollingStatus == 0 && MainController.instance.gameIsRunning > 0, "the level never got ready");
+        Do("swipe " + new[] { "up", "right", "down", "left" }[HintSteps()[0]], 0.5f);
+        PlayerPrefs.Save();
+        string mSave = Path.Combine(dataPath, "LevelWorld_0.txt"), mSaved = File.ReadAllText(mSave);
+        Assert.True(mSaved.Length > 50);
         Open();
         Connect();
         rawOut.WriteLine("FIND");
@@ -103,8 +114,7 @@ public class OnlineTests : GameTest
         BoardReady();
         Assert.Equal(mSeed, Player.levelSeeds);
 
-        var mSteps = new List<int>((List<int>)typeof(PlayerController).GetField("rollHintStep", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Player));
-        foreach (int mStep in mSteps)
+        foreach (int mStep in HintSteps())
         {
             if (MainController.instance.gameIsRunning < 1) break;
             Do("swipe " + new[] { "up", "right", "down", "left" }[mStep], 0);
@@ -120,6 +130,7 @@ public class OnlineTests : GameTest
         rawOut.WriteLine("FIND");
         Assert.NotEqual(mSeed, Expect("START").Substring(6));
         BoardReady();
+        Assert.Equal(mSaved, File.ReadAllText(mSave));
         Assert.Empty(Host.errors);
     }
 
