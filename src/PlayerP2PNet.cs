@@ -68,7 +68,6 @@ public class PlayerP2PNet : MonoBehaviour
         PlayerPrefs.SetInt("World", tWorld);
         File.Delete(Application.persistentDataPath + "/LevelWorld_-1.txt");
         tPlayer.levelSeeds = mSeed;
-        PlayerController.world = -1;
         PlayerController.level = matchLevel;
         gameOverType = 0;
         gameStatus = 1;
