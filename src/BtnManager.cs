@@ -101,6 +101,7 @@ public class BtnManager : MonoBehaviour{
     }
     
     void OnClick(){
+        int mSoundId = btnSoundId;
         if(btnSoundId == 1)SoundManager.instance.PlaySound(SoundManager.instance.hitButton, false, true, 1f);
         // Set before any branch, so every press counts as a click, including ones that leave the
         // scene.
@@ -499,9 +500,11 @@ public class BtnManager : MonoBehaviour{
             }
         }
         
-        // Set per branch: 2 plays the click at the end, -1 plays an error sound, 0 stays silent.
+        // Set per branch: 2 plays the click at the end, -1 plays an error sound, 0 stays silent
+        // for this tap only.
         if(btnSoundId == 2)SoundManager.instance.PlaySound(SoundManager.instance.hitButton, false, true, 1f);
         else if(btnSoundId == -1)SoundManager.instance.PlaySound(SoundManager.instance.errorAudio, false, true, 1f);
+        else if(btnSoundId == 0)btnSoundId = mSoundId;
     }
 
     public void KillBtnSequence(){

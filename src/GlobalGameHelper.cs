@@ -121,12 +121,11 @@ public class GlobalGameHelper : MonoBehaviour
         {
             Camera.main.transform.position = vec3;
             Vector3 eulerAngles = Camera.main.transform.localRotation.eulerAngles;
-            // Rotate adds to the current angles, so rotating by target minus current ends at x=30,
-            // y=180, z=0, assuming the angles do not wrap.
+            // Adding target minus current to each angle ends at x=30, y=180, z=0.
             eulerAngles.x = 30 - eulerAngles.x;
             eulerAngles.y = 180 - eulerAngles.y;
             eulerAngles.z = 0 - eulerAngles.z;
-            Camera.main.transform.Rotate(eulerAngles);
+            Camera.main.transform.localEulerAngles += eulerAngles;
         }
 
 

@@ -83,11 +83,10 @@ public class LevelSceneController : MonoBehaviour {
         panelMaker[0].DrawPanelsOneAt = WorldDrawPanelAt;
         panelMaker[1].DrawPanelsOneAt = LevelDrawPanelAtList;
         // The first run ever forces the selected world back to 0 and records the flag, so this
-        // reset happens once per install.
+        // reset happens once per install; the field turns 1 once the first world page is drawn.
         if (levelHelpIsUsed == 0)
         {
             PlayerPrefs.SetInt("World", 0);
-            levelHelpIsUsed = 1;
             PlayerPrefs.SetInt("HelpLevelUsed", 1);
         }
        
@@ -99,6 +98,7 @@ public class LevelSceneController : MonoBehaviour {
         // mode the screen opens in.
         isEndlessPack = world > 119;
         DrawPanelMaker(0);
+        levelHelpIsUsed = 1;
     }
 
     public void DrawPanelMaker(int mType)

@@ -186,13 +186,13 @@ public class LuckyBlockRoll : MonoBehaviour
             {
                 // C# % keeps the sign, so negative angles are wrapped into 0..359 first. Each axis
                 // then becomes a quarter-turn index. Example: -90 -> 270 -> 3. A value near 360
-                // rounds to 4, not 0.
+                // rounds to 4, which wraps to 0.
                 mAngle[i] = mAngle[i] % 360;
                 if (mAngle[i] < 0)
                 {
                     mAngle[i] += 360;
                 }
-                mAngle[i] = Mathf.RoundToInt((float)mAngle[i] / 90);
+                mAngle[i] = Mathf.RoundToInt((float)mAngle[i] / 90) % 4;
             }
             mId = string.Format("{0},{1},{2}", mAngle[0], mAngle[1], mAngle[2]);
             if (rollCachedFace == string.Empty)

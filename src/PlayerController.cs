@@ -465,7 +465,7 @@ public class PlayerController : MonoBehaviour
                     }
                 }
 
-                if (mDrawDiceNearEmptyPos.Count > 1 || mDrawDiceTotal > 1)
+                if (mDrawDiceNearEmptyPos.Count > 1 || (mDrawDiceTotal > 1 && mDrawDiceNearEmptyPos.Count > 0))
                 {
                     if (mDrawDiceTotal == 0)
                     {
@@ -551,6 +551,7 @@ public class PlayerController : MonoBehaviour
                 tBlock.blockRoll.rollDice.transform.localScale = mDiceZeroScale;
                 tBlock.startAngle = rollFaceAngleData[tDiceFaceId][tDiceAngleTotal];
                 tBlock.tileStartId = mDiceTilePos[j];
+                tBlock.tileNowId = mDiceTilePos[j];
                 tileData[mDiceTilePos[j]].block = tBlock;
                 tBlock.blockId = blockData.Count;
                 blockData.Add(tBlock);
@@ -607,6 +608,7 @@ public class PlayerController : MonoBehaviour
                     for (int i = 0; i < blockData.Count; i++)
                     {
                         tileData[blockData[i].tileStartId].block = blockData[i];
+                        blockData[i].tileNowId = blockData[i].tileStartId;
                         blockData[i].blockRoll.rollSelf.transform.localEulerAngles = blockData[i].startAngle;
                         blockData[i].blockRoll.rollCachedFace = string.Empty;
                         blockData[i].blockRoll.transform.localPosition = tileData[blockData[i].tileStartId].pos + dicePosOffset;
@@ -986,6 +988,7 @@ public class PlayerController : MonoBehaviour
                 for (int i = 0; i < blockData.Count; i++)
                 {
                     tileData[blockData[i].tileStartId].block = blockData[i];
+                    blockData[i].tileNowId = blockData[i].tileStartId;
                     blockData[i].blockRoll.rollSelf.transform.localEulerAngles = blockData[i].startAngle;
                     blockData[i].blockRoll.rollCachedFace = string.Empty;
                     blockData[i].blockRoll.transform.localPosition = tileData[blockData[i].tileStartId].pos + dicePosOffset;
@@ -1320,7 +1323,8 @@ public class PlayerController : MonoBehaviour
 
     /// <summary>
     /// Turns a degree value into a quarter-turn count as text after wrapping into 0..359, e.g. -90
-    /// gives 270, then "3"; 180 gives "2". Used as part of the keys for the angle id table.
+    /// gives 270, then "3"; 180 gives "2"; 359 gives "0". Used as part of the keys for the angle
+    /// id table.
     /// </summary>
     private string GameDrawFindLeveParseAngle(int mNumber){
         mNumber = mNumber % 360;
@@ -1328,7 +1332,7 @@ public class PlayerController : MonoBehaviour
         {
             mNumber += 360;
         }
-        mNumber = Mathf.RoundToInt((float)mNumber / 90);
+        mNumber = Mathf.RoundToInt((float)mNumber / 90) % 4;
 
         return mNumber.ToString();
     }

@@ -85,6 +85,23 @@ public class MainSceneTests : GameTest
         Assert.Empty(Host.errors);
     }
 
+    // Endless worlds hold world - 119 pairs: these levels once threw while placing the pairs (127-02)
+    // or lost a die that the scramble or the level search never moved (126-24, 125-42).
+    [Theory]
+    [InlineData(127, 2)]
+    [InlineData(126, 24)]
+    [InlineData(125, 42)]
+    public void LevelsWithManyPairsDrawEveryDie(int mWorld, int mLevel)
+    {
+        Prefs(("World", mWorld), ("PlayTimes", 5), ("PromoEndlessPackage", 1));
+        GlobalHelper.LevelDataSet(mWorld, mLevel, mLevel, 0);
+        Start("MainScene");
+        Play();
+        Assert.Equal(string.Format("{0}-{1:D2}", mWorld, mLevel), P.levelTxt.text);
+        Assert.Equal(2 * (mWorld - 119), Board().Sum(l => Regex.Matches(l, @"\d").Count));
+        Assert.Empty(Host.errors);
+    }
+
     [Fact]
     public void ResumeAfterRestartButNotFromAnEditedSave()
     {
