@@ -35,7 +35,7 @@ public class BtnManager : MonoBehaviour{
  
         if(btnId == 15){
             // Sets the sound icon on load only in MainScene, so it matches the stored sound state.
-            if(GetComponent<BtnManager>().gameObject.scene.name.ToString() == "MainScene")SoundBtnChangePng();
+            if(gameObject.scene.name == "MainScene")SoundBtnChangePng();
         }
         
         // Values of 100 and up mark store buttons; the product id is btnJumpPage-100. The button
@@ -106,7 +106,7 @@ public class BtnManager : MonoBehaviour{
         // Set before any branch, so every press counts as a click, including ones that leave the
         // scene.
         GlobalGameHelper.btnClicked = 3;
-        string mSceneName = GetComponent<BtnManager>().gameObject.scene.name.ToString();
+        string mSceneName = gameObject.scene.name;
 
         // Values 1 to 99 load a scene and end here, so scene-specific btnId handling never runs
         // for them.

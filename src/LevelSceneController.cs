@@ -438,7 +438,7 @@ public class LevelSceneController : MonoBehaviour {
             if (thisItemId <= levelMax)
             {
                 btnManager.btnSubId = thisItemId;
-                panelSubItem.transform.Find("Text").GetComponent<Text>().text = (thisItemId).ToString();
+                panelSubItem.transform.Find("Text").GetComponent<Text>().text = thisItemId.ToString();
                 if (thisItemId == level)
                 {
                     panelSubItem.GetComponent<Image>().color = currentItemColor;
@@ -498,13 +498,13 @@ public class LevelSceneController : MonoBehaviour {
             
             // The x offset is drawn from a range that narrows when the previous point was near the
             // centre, pushing points away from the middle; it is then mirrored by isOdd.
-            int px = (int)(((ulong)GlobalHelper.RandomXXHashGetCode(seedPos)) % (ulong)(XAreaTotal - xAreaTotalHalf)) + xAreaTotalHalf;
+            int px = (int)(GlobalHelper.RandomXXHashGetCode(seedPos) % (ulong)(XAreaTotal - xAreaTotalHalf)) + xAreaTotalHalf;
 
             int py = (int)((GlobalHelper.RandomXXHashGetCode(seedPos) % 300) + fitialY) + 200 + i * 300;
 
             if (i % 2 == 0 && px < XAreaTotal / 2)
             {
-                xAreaTotalHalf = (int)(XAreaTotal / 2 - px);
+                xAreaTotalHalf = XAreaTotal / 2 - px;
             }
 
             pointsV2[i + 1] = new Vector2(startipointX + px* isOdd, py);
@@ -580,7 +580,7 @@ public class LevelSceneController : MonoBehaviour {
             if (thisItemId <= levelMax)
             {
                 btnManager.btnSubId = thisItemId;
-                panelSubItem.transform.Find("Text").GetComponent<Text>().text = (thisItemId).ToString();
+                panelSubItem.transform.Find("Text").GetComponent<Text>().text = thisItemId.ToString();
                 if (thisItemId == level)
                 {
                     panelSubItem.GetComponent<Image>().color = currentItemColor;

@@ -137,7 +137,7 @@ public class PlayerController : MonoBehaviour
     /// </summary>
     void Awake()
     {
-        if (!!instance)
+        if (instance)
         {
             DestroyImmediate(gameObject);
         }
@@ -242,7 +242,7 @@ public class PlayerController : MonoBehaviour
             gameContinueTotal = 1;
         }
 
-        if (!!scoreTxt)
+        if (scoreTxt)
         {
             if (levelTarget > 0)
             {
@@ -386,7 +386,7 @@ public class PlayerController : MonoBehaviour
         }
         else if (level >= 50)
         {
-            float totalEmptyPos = 99f - (float)world;
+            float totalEmptyPos = 99f - world;
             if (totalEmptyPos < 10f)
             {
                 totalEmptyPos = 10f;
@@ -1299,7 +1299,7 @@ public class PlayerController : MonoBehaviour
                     {
                         if (mNearEmptyTotal == mNearEmptyBlockId)
                         {
-                            mNearEmptyBlockId = (int)mBlockNear[mBlockId][j];
+                            mNearEmptyBlockId = mBlockNear[mBlockId][j];
 
                             break;
                         }
@@ -2017,7 +2017,7 @@ public class PlayerController : MonoBehaviour
             instance = this;
         }
 
-        if (!MainController.instance || SceneManager.GetActiveScene().name.ToString() != "MainScene")
+        if (!MainController.instance || SceneManager.GetActiveScene().name != "MainScene")
         {
             return;
         }
