@@ -27,8 +27,8 @@ public class AppleStickerController : MonoBehaviour {
     /// <summary>
     /// 页面
     /// </summary>
-    void GameDrawPanel(int mPageId, GameObject[] mPanles){
-        GameObject mPanle = mPanles[0];
+    void GameDrawPanel(int mPageId, GameObject[] mPanels){
+        GameObject mPanel = mPanels[0];
         int mStickId = mPageId * 3;
         float[] mAreaPanelWidth = new float[]{ -300f, 0f, 300f };
         float mAreaPanelHeight = stickPanelMaker.areaPanelHeight - 150f;
@@ -39,7 +39,7 @@ public class AppleStickerController : MonoBehaviour {
             GameObject mStickPrefab = Resources.Load<GameObject>("Stick/Hamsto" + String.Format("{0:D2}", mStickId + i1));
             for (int j1 = 0; j1 < 3; j1++){
                 GameObject mStickBtnBg = Instantiate(stickPrefab);
-                mStickBtnBg.transform.SetParent(mPanle.transform, false);
+                mStickBtnBg.transform.SetParent(mPanel.transform, false);
                 mStickBtnBg.transform.localPosition = new Vector3(mAreaPanelWidth[j1], mAreaPanelHeight);
                     
                 GameObject mApple = Instantiate(mStickPrefab);

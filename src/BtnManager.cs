@@ -203,7 +203,7 @@ public class BtnManager : MonoBehaviour{
                     }
                 }
                 SoundBtnChangePng();
-                SoundManager.instance.Cofing(SoundManager.instance.soundStatus);
+                SoundManager.instance.Config(SoundManager.instance.soundStatus);
                 // The click sound plays again after the change, unless sound is now off.
                 if(SoundManager.instance.soundStatus != 1){
                     SoundManager.instance.PlaySound(SoundManager.instance.hitButton, false, true, 1f);
@@ -477,7 +477,7 @@ public class BtnManager : MonoBehaviour{
                     Vector3 mMapPosition0 = LevelSceneController.instance.panelMaker[0].scrollPanel.transform.localPosition;
                     LevelSceneController.instance.DrawPanelMaker(0);
                     Vector3 mMapPosition1 = LevelSceneController.instance.panelMaker[0].scrollPanel.transform.localPosition;
-                    LevelSceneController.instance.panelMaker[0].DrawPanleMove(-mMapPosition1.y + mMapPosition0.y);
+                    LevelSceneController.instance.panelMaker[0].DrawPanelMove(-mMapPosition1.y + mMapPosition0.y);
                 }
             }else if(btnId == 50 || btnId == 51){//难度选择->
                 PlayerPrefs.SetInt("World", btnSubId);

@@ -21,7 +21,7 @@ public class GlobalGameHelper : MonoBehaviour
     /// prepends the package name to it.
     /// </summary>
     public static string storeProductApplePrefix = marketAppleLeaderBoardPrefix + "p.";
-    public static string storeProductGoolePrefix = "com.selrelia." + storeProductApplePrefix;
+    public static string storeProductGooglePrefix = "com.selrelia." + storeProductApplePrefix;
     public static int[] storeCoinsBuyedTotal = new int[] {
 		100,
 		1000
@@ -225,8 +225,8 @@ public class GlobalGameHelper : MonoBehaviour
             // world the cloud had higher.
             GameDataBackUpRestore();
             string lStr = string.Empty;
-            int lWordMax = PlayerPrefs.GetInt("WorldMax");
-            for (int i = 0; i <= lWordMax; i++)
+            int lWorldMax = PlayerPrefs.GetInt("WorldMax");
+            for (int i = 0; i <= lWorldMax; i++)
             {
                 int[] lLvData = GlobalHelper.LevelDataRead(i);
                 // Index i of the comma list is the level value of world i, with a trailing comma

@@ -37,7 +37,7 @@ public class GlobalStoreHelper : MonoBehaviour, IStoreListener
             // Product 0 (no ads) is bought once; coins and hints can be bought again.
             mBuilder.AddProduct(mId, i == 0 ? ProductType.NonConsumable : ProductType.Consumable, new IDs{
                 {GlobalGameHelper.storeProductApplePrefix + mId, AppleAppStore.Name},
-                {GlobalGameHelper.storeProductGoolePrefix + mId, GooglePlay.Name},
+                {GlobalGameHelper.storeProductGooglePrefix + mId, GooglePlay.Name},
             });
         }
         UnityPurchasing.Initialize(this, mBuilder);

@@ -25,7 +25,7 @@ public class LevelSceneController : MonoBehaviour {
     public GameObject levelPanelBtnPrefab;
     public LineRenderer linePrefab;
     public Image lineImagePrefab;
-    private float lastFrameMousePositonX = 100000;
+    private float lastFrameMousePositionX = 100000;
     private float mouseMovedX = 0;
     private int showObjectId = 0;
     public static int worldMax;

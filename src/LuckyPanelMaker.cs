@@ -67,7 +67,7 @@ public class LuckyPanelMaker : MonoBehaviour {
     /// <summary>
     /// Moves the pages by dy (positive shows later pages), kept within the first and last page.
     /// </summary>
-    public void DrawPanleMove(float mDy)
+    public void DrawPanelMove(float mDy)
     {
         DrawPanelMoveTo(scrollPanel.transform.localPosition.y + mDy);
     }
@@ -111,7 +111,7 @@ public class LuckyPanelMaker : MonoBehaviour {
             else
             {
                 // Screen pixels to UI units (the UI is 1024 wide).
-                DrawPanleMove((mMouseY - mouseLastY) * GlobalGameHelper._uiWidth / Camera.main.pixelWidth);
+                DrawPanelMove((mMouseY - mouseLastY) * GlobalGameHelper._uiWidth / Camera.main.pixelWidth);
             }
             mouseLastY = mMouseY;
             mouseMoveSpeedNow = Mathf.Abs(scrollPanel.transform.localPosition.y - mY);

@@ -1110,7 +1110,7 @@ public class PlayerController : MonoBehaviour
                                 mTempAngle.z = int.Parse(mParseAngle[2]);
 
                                 mEulerAngle[j] = mTempAngle;
-                                mLevelAngleData[j] = GameDrawFindLeveParseAngle((int)mEulerAngle[j].x) + "," + GameDrawFindLeveParseAngle((int)mEulerAngle[j].y) + "," + GameDrawFindLeveParseAngle((int)mEulerAngle[j].z);
+                                mLevelAngleData[j] = GameDrawFindLevelParseAngle((int)mEulerAngle[j].x) + "," + GameDrawFindLevelParseAngle((int)mEulerAngle[j].y) + "," + GameDrawFindLevelParseAngle((int)mEulerAngle[j].z);
                                 mLevelFaceAngle += rollFaceAngleIdsFromString[mLevelAngleData[j]] + "|";
                             }
 
@@ -1132,7 +1132,7 @@ public class PlayerController : MonoBehaviour
 
                             for (int j = 0; j < blockData.Count; j++)
                             {
-                                mLevelFaceAngleIds += rollFaceAngleIdsFromString[GameDrawFindLeveParseAngle((int)mEulerAngle[j].x) + "," + GameDrawFindLeveParseAngle((int)mEulerAngle[j].y) + "," + GameDrawFindLeveParseAngle((int)mEulerAngle[j].z)] + "|";
+                                mLevelFaceAngleIds += rollFaceAngleIdsFromString[GameDrawFindLevelParseAngle((int)mEulerAngle[j].x) + "," + GameDrawFindLevelParseAngle((int)mEulerAngle[j].y) + "," + GameDrawFindLevelParseAngle((int)mEulerAngle[j].z)] + "|";
                             }
 
                             // Level format: start tiles ; hint directions ; start angle ids ; end
@@ -1159,7 +1159,7 @@ public class PlayerController : MonoBehaviour
     /// <summary>
     /// Wraps each component into 0..359 after truncating to int, e.g. -90 becomes 270.
     /// </summary>
-    private Vector3 GameDrawPasreAngleToBig(Vector3 mAngle)
+    private Vector3 GameDrawParseAngleToBig(Vector3 mAngle)
     {
         for (int i = 0; i < 3; i++)
         {
@@ -1326,7 +1326,7 @@ public class PlayerController : MonoBehaviour
     /// gives 270, then "3"; 180 gives "2"; 359 gives "0". Used as part of the keys for the angle
     /// id table.
     /// </summary>
-    private string GameDrawFindLeveParseAngle(int mNumber){
+    private string GameDrawFindLevelParseAngle(int mNumber){
         mNumber = mNumber % 360;
         if (mNumber < 0)
         {

@@ -41,7 +41,7 @@ public class SoundManager : MonoBehaviour
         soundStatus = PlayerPrefs.GetInt("SoundStatus", 0);
     }
 
-    public void Cofing(int mStatus)
+    public void Config(int mStatus)
     {
         soundStatus = mStatus;
         PlayerPrefs.SetInt("SoundStatus", mStatus);
