@@ -344,7 +344,7 @@ public class GlobalGameHelper : MonoBehaviour
             // Read again because the block above may have raised it from the cloud.
             int lMaxWorld = PlayerPrefs.GetInt("WorldMax");
 
-            int Data = 0;
+            int lTotalLevel = 0;
             bool lChanged = false;
             int j= -1;
             string lWorldLevelData = GlobalMarketHelper.CloudGetString("WorldLevelData");
@@ -367,11 +367,11 @@ public class GlobalGameHelper : MonoBehaviour
                             lChanged = true;
                             // Each world adds its level value minus one, e.g. values 5 and 3 add
                             // 4+2=6.
-                            Data = Data + lDataCloud - 1;
+                            lTotalLevel = lTotalLevel + lDataCloud - 1;
                         }
                         else
                         {
-                            Data = Data + lLvData[1] - 1;
+                            lTotalLevel = lTotalLevel + lLvData[1] - 1;
                         }
 
                     }
@@ -385,9 +385,9 @@ public class GlobalGameHelper : MonoBehaviour
             for (int i = j + 1; i <= lMaxWorld; i++)
             {
                 int[] lLvData = GlobalHelper.LevelDataRead(i);
-                Data = Data + lLvData[1] - 1;
+                lTotalLevel = lTotalLevel + lLvData[1] - 1;
             }
-            PlayerPrefs.SetInt("TotalLevel", Data);
+            PlayerPrefs.SetInt("TotalLevel", lTotalLevel);
 
 
         }

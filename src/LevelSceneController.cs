@@ -306,9 +306,9 @@ public class LevelSceneController : MonoBehaviour {
                 if (thisItemId > GlobalGameHelper.maxWorld) break;
             }
 
-            Vector3 fitial = new Vector3((i % 2 == 0) ? -180 : 180, 0);
-            fitial.y = panelMaker.areaPanelHeight / 2 - 150 - Mathf.Floor(i / 2) * 350;
-            GameObject panelSubItem = Instantiate(worldPanelBtnPrefab, fitial, Quaternion.identity);
+            Vector3 itemPos = new Vector3((i % 2 == 0) ? -180 : 180, 0);
+            itemPos.y = panelMaker.areaPanelHeight / 2 - 150 - Mathf.Floor(i / 2) * 350;
+            GameObject panelSubItem = Instantiate(worldPanelBtnPrefab, itemPos, Quaternion.identity);
             panelSubItem.transform.SetParent(panelItemContent.transform, false);
 
             BtnManager btnManager = panelSubItem.GetComponent<BtnManager>();
@@ -410,12 +410,12 @@ public class LevelSceneController : MonoBehaviour {
         int col = 4;
         float colSpaceX = 20;
         float colWidth = 160;
-        float colFitialX = -(colWidth * col + (col - 1) * colSpaceX) / 2 + (colWidth / 2);
+        float colFirstX = -(colWidth * col + (col - 1) * colSpaceX) / 2 + (colWidth / 2);
 
         int row = 5;
         float rowSpaceY = 20;
         float rowHeight = 160;
-        float rowFitialY = mHeightHalf - rowHeight / 2 - 50;
+        float rowFirstY = mHeightHalf - rowHeight / 2 - 50;
         for (int i = 0; i < pageItemTotal; i++)
         {
             int thisItemId = i + startAtId + 1;
@@ -427,11 +427,11 @@ public class LevelSceneController : MonoBehaviour {
             int colId = i % col;
             int rowId = Mathf.FloorToInt(i / col);
 
-            float thePosX = colFitialX + (colWidth + colSpaceX) * colId;
-            float thePosY = rowFitialY - (rowHeight + rowSpaceY) * rowId;
+            float thePosX = colFirstX + (colWidth + colSpaceX) * colId;
+            float thePosY = rowFirstY - (rowHeight + rowSpaceY) * rowId;
 
-            Vector3 fitial = new Vector3(thePosX, thePosY);
-            GameObject panelSubItem = Instantiate(levelPanelBtnPrefab, fitial, Quaternion.identity);
+            Vector3 itemPos = new Vector3(thePosX, thePosY);
+            GameObject panelSubItem = Instantiate(levelPanelBtnPrefab, itemPos, Quaternion.identity);
             panelSubItem.transform.SetParent(panelItemContent.transform, false);
 
             BtnManager btnManager = panelSubItem.GetComponent<BtnManager>();
@@ -476,13 +476,13 @@ public class LevelSceneController : MonoBehaviour {
 
         int pointTotal = 4;
 
-        float startipointX = 0;
-        float fitialY = -100;
+        float startPointX = 0;
+        float startPointY = -100;
 
         Vector2[] pointsV2 = new Vector2[pointTotal];
 
-        pointsV2[0] = new Vector2(startipointX, fitialY);
-        pointsV2[pointTotal-1] = new Vector2(startipointX, fitialY + mHeight);
+        pointsV2[0] = new Vector2(startPointX, startPointY);
+        pointsV2[pointTotal-1] = new Vector2(startPointX, startPointY + mHeight);
 
         int XAreaTotal = 400;
 
@@ -500,14 +500,14 @@ public class LevelSceneController : MonoBehaviour {
             // centre, pushing points away from the middle; it is then mirrored by isOdd.
             int px = (int)(GlobalHelper.RandomXXHashGetCode(seedPos) % (ulong)(XAreaTotal - xAreaTotalHalf)) + xAreaTotalHalf;
 
-            int py = (int)((GlobalHelper.RandomXXHashGetCode(seedPos) % 300) + fitialY) + 200 + i * 300;
+            int py = (int)((GlobalHelper.RandomXXHashGetCode(seedPos) % 300) + startPointY) + 200 + i * 300;
 
             if (i % 2 == 0 && px < XAreaTotal / 2)
             {
                 xAreaTotalHalf = XAreaTotal / 2 - px;
             }
 
-            pointsV2[i + 1] = new Vector2(startipointX + px* isOdd, py);
+            pointsV2[i + 1] = new Vector2(startPointX + px* isOdd, py);
         }
         Color lineColorFrom = lineColor;
 
@@ -567,13 +567,13 @@ public class LevelSceneController : MonoBehaviour {
                 thePosY = pointsV2[pointTotal - 1].y;
             }
 
-            Vector3 fitial = new Vector3(thePosX, thePosY - mHeightHalf);
-            GameObject panelSubItem = Instantiate(levelPanelBtnPrefab, fitial, Quaternion.identity);
+            Vector3 itemPos = new Vector3(thePosX, thePosY - mHeightHalf);
+            GameObject panelSubItem = Instantiate(levelPanelBtnPrefab, itemPos, Quaternion.identity);
             panelSubItem.transform.SetParent(panelItemContent.transform, false);
 
             RectTransform panelSubItemRectTransform = panelSubItem.GetComponent<RectTransform>();
 
-            panelSubItemRectTransform.anchoredPosition = fitial;
+            panelSubItemRectTransform.anchoredPosition = itemPos;
             panelSubItemRectTransform.localRotation = Quaternion.Euler(0, 0, rotationValue[pointId] * Mathf.Rad2Deg - 90);
 
             BtnManager btnManager = panelSubItem.GetComponent<BtnManager>();

@@ -186,24 +186,24 @@ public class PlayerController : MonoBehaviour
         // Each entry is "a,b,c|f": quarter-turn counts on x, y and z map to top face id f. The key
         // is always the first five characters and f a single digit, so GetFaceId must return
         // exactly that "a,b,c" form.
-        string[] tStr = "0,0,0|5;0,0,1|4;0,0,2|2;0,0,3|3;0,1,0|5;0,1,1|4;0,1,2|2;0,1,3|3;0,2,0|5;0,2,1|4;0,2,2|2;0,2,3|3;0,3,0|5;0,3,1|4;0,3,2|2;0,3,3|3;1,0,0|0;1,0,1|0;1,0,2|0;1,0,3|0;1,1,0|0;1,1,1|0;1,1,2|0;1,1,3|0;1,2,0|0;1,2,1|0;1,2,2|0;1,2,3|0;1,3,0|0;1,3,1|0;1,3,2|0;1,3,3|0;2,0,0|2;2,0,1|3;2,0,2|5;2,0,3|4;2,1,0|2;2,1,1|3;2,1,2|5;2,1,3|4;2,2,0|2;2,2,1|3;2,2,2|5;2,2,3|4;2,3,0|2;2,3,1|3;2,3,2|5;2,3,3|4;3,0,0|1;3,0,1|1;3,0,2|1;3,0,3|1;3,1,0|1;3,1,1|1;3,1,2|1;3,1,3|1;3,2,0|1;3,2,1|1;3,2,2|1;3,2,3|1;3,3,0|1;3,3,1|1;3,3,2|1;3,3,3|1".Split(';');
-        for (int i = 0; i < tStr.Length; i++)
+        string[] tAngleFaces = "0,0,0|5;0,0,1|4;0,0,2|2;0,0,3|3;0,1,0|5;0,1,1|4;0,1,2|2;0,1,3|3;0,2,0|5;0,2,1|4;0,2,2|2;0,2,3|3;0,3,0|5;0,3,1|4;0,3,2|2;0,3,3|3;1,0,0|0;1,0,1|0;1,0,2|0;1,0,3|0;1,1,0|0;1,1,1|0;1,1,2|0;1,1,3|0;1,2,0|0;1,2,1|0;1,2,2|0;1,2,3|0;1,3,0|0;1,3,1|0;1,3,2|0;1,3,3|0;2,0,0|2;2,0,1|3;2,0,2|5;2,0,3|4;2,1,0|2;2,1,1|3;2,1,2|5;2,1,3|4;2,2,0|2;2,2,1|3;2,2,2|5;2,2,3|4;2,3,0|2;2,3,1|3;2,3,2|5;2,3,3|4;3,0,0|1;3,0,1|1;3,0,2|1;3,0,3|1;3,1,0|1;3,1,1|1;3,1,2|1;3,1,3|1;3,2,0|1;3,2,1|1;3,2,2|1;3,2,3|1;3,3,0|1;3,3,1|1;3,3,2|1;3,3,3|1".Split(';');
+        for (int i = 0; i < tAngleFaces.Length; i++)
         {
-            rollAngleToFaceData[tStr[i].Substring(0, 5)] = int.Parse(tStr[i].Substring(6, 1));
+            rollAngleToFaceData[tAngleFaces[i].Substring(0, 5)] = int.Parse(tAngleFaces[i].Substring(6, 1));
         }
 
         // Six groups, one per face id, each listing the quarter-turn triples that show that face;
         // each triple is scaled to degrees below. Level generation picks a random entry from one
         // group, so both dice of a pair start on the same face.
-        string[] tStr1 = "1,0,0|1,0,1|1,0,2|1,0,3|1,1,0|1,1,1|1,1,2|1,1,3|1,2,0|1,2,1|1,2,2|1,2,3|1,3,0|1,3,1|1,3,2|1,3,3;3,0,0|3,0,1|3,0,2|3,0,3|3,1,0|3,1,1|3,1,2|3,1,3|3,2,0|3,2,1|3,2,2|3,2,3|3,3,0|3,3,1|3,3,2|3,3,3;0,0,2|0,1,2|0,2,2|0,3,2|2,0,0|2,1,0|2,2,0|2,3,0;0,0,3|0,1,3|0,2,3|0,3,3|2,0,1|2,1,1|2,2,1|2,3,1;0,0,1|0,1,1|0,2,1|0,3,1|2,0,3|2,1,3|2,2,3|2,3,3;0,0,0|0,1,0|0,2,0|0,3,0|2,0,2|2,1,2|2,2,2|2,3,2".Split(';');
-        for (int i = 0; i < tStr1.Length; i++)
+        string[] tFaceAngleGroups = "1,0,0|1,0,1|1,0,2|1,0,3|1,1,0|1,1,1|1,1,2|1,1,3|1,2,0|1,2,1|1,2,2|1,2,3|1,3,0|1,3,1|1,3,2|1,3,3;3,0,0|3,0,1|3,0,2|3,0,3|3,1,0|3,1,1|3,1,2|3,1,3|3,2,0|3,2,1|3,2,2|3,2,3|3,3,0|3,3,1|3,3,2|3,3,3;0,0,2|0,1,2|0,2,2|0,3,2|2,0,0|2,1,0|2,2,0|2,3,0;0,0,3|0,1,3|0,2,3|0,3,3|2,0,1|2,1,1|2,2,1|2,3,1;0,0,1|0,1,1|0,2,1|0,3,1|2,0,3|2,1,3|2,2,3|2,3,3;0,0,0|0,1,0|0,2,0|0,3,0|2,0,2|2,1,2|2,2,2|2,3,2".Split(';');
+        for (int i = 0; i < tFaceAngleGroups.Length; i++)
         {
-            string[] tStr2 = tStr1[i].Split('|');
-            rollFaceAngleData[i] = new Vector3[tStr2.Length];
-            for (int j = 0; j < tStr2.Length; j++)
+            string[] tFaceAngles = tFaceAngleGroups[i].Split('|');
+            rollFaceAngleData[i] = new Vector3[tFaceAngles.Length];
+            for (int j = 0; j < tFaceAngles.Length; j++)
             {
-                string[] tStr3 = tStr2[j].Split(',');
-                rollFaceAngleData[i][j] = new Vector3(int.Parse(tStr3[0]), int.Parse(tStr3[1]), int.Parse(tStr3[2])) * 90f;
+                string[] tQuarterTurns = tFaceAngles[j].Split(',');
+                rollFaceAngleData[i][j] = new Vector3(int.Parse(tQuarterTurns[0]), int.Parse(tQuarterTurns[1]), int.Parse(tQuarterTurns[2])) * 90f;
             }
         }
 
@@ -386,13 +386,13 @@ public class PlayerController : MonoBehaviour
         }
         else if (level >= 50)
         {
-            float totalEmptyPos = 99f - world;
-            if (totalEmptyPos < 10f)
+            float mLevelsPerDice = 99f - world;
+            if (mLevelsPerDice < 10f)
             {
-                totalEmptyPos = 10f;
+                mLevelsPerDice = 10f;
             }
 
-            mDrawDiceTotal += Mathf.RoundToInt((level - 50) / totalEmptyPos);
+            mDrawDiceTotal += Mathf.RoundToInt((level - 50) / mLevelsPerDice);
         }
 
         int mDrawedDice = 0;//number of dice that is drawned
@@ -535,7 +535,7 @@ public class PlayerController : MonoBehaviour
             int[] mDiceTilePos = new int[] { mDrawedDicePosList[i * 2], mDrawedDicePosList[i * 2 + 1] };
             int tDiceFaceId = (int)(GlobalHelper.RandomXXHashGetCode(levelSeeds + " mDiceFaceId " + i) % 6);
             int tTotal = rollFaceAngleData[tDiceFaceId].Length;
-            int tDiceAngleTotal = (int)(GlobalHelper.RandomXXHashGetCode(levelSeeds + " mDiceAngleOne " + i) % tTotal);
+            int tDiceAngleId = (int)(GlobalHelper.RandomXXHashGetCode(levelSeeds + " mDiceAngleOne " + i) % tTotal);
 
             for (int j = 0; j < 2; j++)
             {
@@ -546,10 +546,10 @@ public class PlayerController : MonoBehaviour
 
                 PuzzleBlockInfo tBlock = new PuzzleBlockInfo();
                 tBlock.blockRoll = newDice.GetComponent<LuckyBlockRoll>();
-                tBlock.blockRoll.rollSelf.transform.localEulerAngles = rollFaceAngleData[tDiceFaceId][tDiceAngleTotal];
+                tBlock.blockRoll.rollSelf.transform.localEulerAngles = rollFaceAngleData[tDiceFaceId][tDiceAngleId];
                 // Dice start at zero scale and are shown only when GameDrawMapStart drops them in.
                 tBlock.blockRoll.rollDice.transform.localScale = mDiceZeroScale;
-                tBlock.startAngle = rollFaceAngleData[tDiceFaceId][tDiceAngleTotal];
+                tBlock.startAngle = rollFaceAngleData[tDiceFaceId][tDiceAngleId];
                 tBlock.tileStartId = mDiceTilePos[j];
                 tBlock.tileNowId = mDiceTilePos[j];
                 tileData[mDiceTilePos[j]].block = tBlock;
@@ -1311,12 +1311,12 @@ public class PlayerController : MonoBehaviour
                 // they show the same face.
                 int tDiceFaceId = (int)(GlobalHelper.RandomXXHashGetCode(levelSeeds + " CountAngle DiceFaceId " + i) % 6);
                 int tTotal = rollFaceAngleData[tDiceFaceId].Length;
-                int tDiceAngleTotal = (int)(GlobalHelper.RandomXXHashGetCode(levelSeeds + " CountAngle DiceAngleOne " + i) % tTotal);
-                Vector3 tVector3 = rollFaceAngleData[tDiceFaceId][tDiceAngleTotal];
-                blockData[mBlockId].blockRoll.SetDiceAngle(tVector3);
+                int tDiceAngleId = (int)(GlobalHelper.RandomXXHashGetCode(levelSeeds + " CountAngle DiceAngleOne " + i) % tTotal);
+                Vector3 tDiceAngle = rollFaceAngleData[tDiceFaceId][tDiceAngleId];
+                blockData[mBlockId].blockRoll.SetDiceAngle(tDiceAngle);
                 blockData[mNearEmptyBlockId].matchStatus = 1;
 
-                blockData[mNearEmptyBlockId].blockRoll.SetDiceAngle(tVector3);
+                blockData[mNearEmptyBlockId].blockRoll.SetDiceAngle(tDiceAngle);
             }
         }
     }
@@ -1687,14 +1687,14 @@ public class PlayerController : MonoBehaviour
                 var mBorderObj = Instantiate(borderPrefab);
                 mBorderObj.transform.SetParent(groundParent.transform, false);
                 
-                Vector3 mEuler = Vector3.one;
+                Vector3 mScale = Vector3.one;
                 Vector3 mPosition = tileData[mPos].pos + tileBorderPos[mPosId];
 
 
                 mPosition.y = 0;
                 mBorderObj.transform.localPosition = mPosition;
                 // The wall grows up from zero height over one second; the y scale is saved in
-                // mEuler before being zeroed.
+                // mScale before being zeroed.
                 mBorderObj.transform.DOLocalMoveY(0.28f, 1f);
                 mPosition = mBorderObj.transform.localScale;//border length and width when game draw map
                 if (mPosId == 0)
@@ -1708,11 +1708,11 @@ public class PlayerController : MonoBehaviour
                     mPosition.z = diceWidth;
                 }
 
-                mEuler = mPosition;
+                mScale = mPosition;
                 mPosition.y = 0;
 
                 mBorderObj.transform.localScale = mPosition;
-                mBorderObj.transform.DOScaleY(mEuler.y, 1f);
+                mBorderObj.transform.DOScaleY(mScale.y, 1f);
             }
 
             rollingStatus = -1;
